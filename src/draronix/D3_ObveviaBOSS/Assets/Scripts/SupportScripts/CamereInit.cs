@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CameraInit : MonoBehaviour {
+
+	public float fieldOfView = 29f;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DecalTarget : MonoBehaviour {
+
+	public DecalSystem.SideDecal sideDecal;	
+	public Transform target;
+	
+	void Start () {
+	
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class DeparentOnAwake : MonoBehaviour {
+
+	// Use this for initialization
+	void Awake () {
+		transform.parent = null;
+		Destroy(this);
+	}
+}
