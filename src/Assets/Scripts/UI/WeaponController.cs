@@ -349,7 +349,7 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener
 			targetPos.y = 0.45f;
 		}
 		
-		if (Character.Instance.charState == Character.CharState.CS_RAGDOLL)
+		if (Character.Instance.charState == Character.CharState.CS_RAGDOLL_FREE)
 		{
 			float dy1 = targetPos.y - targetWeapon.position.y;
 			

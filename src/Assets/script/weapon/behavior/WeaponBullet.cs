@@ -101,7 +101,7 @@ public class WeaponBullet : MonoBehaviour
 						}
 						else
 						{
-							if (charBone.character.charState == Character.CharState.CS_NORMAL)
+							if (charBone.character.charState == Character.CharState.CS_ANIM)
 							{
 								float weaponPositionX = Singleton<WeaponController>.Instance.targetWeapon.transform.position.x;
 								

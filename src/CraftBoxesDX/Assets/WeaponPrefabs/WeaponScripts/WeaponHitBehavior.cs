@@ -174,7 +174,7 @@ public class WeaponHitBehavior : WeaponBehavior
                         }
                         else
                         {
-                            if (e.character.charState == Character.CharState.CS_NORMAL)
+                            if (e.character.charState == Character.CharState.CS_ANIM)
                             {
                                 float targetPosx = Singleton<WeaponController>.Instance.targetWeapon.transform.transform.position.x;
                                 if (transform.position.x > targetPosx)
@@ -208,7 +208,7 @@ public class WeaponHitBehavior : WeaponBehavior
                     {
                         hitWeapon.rigidbody.isKinematic = false;
                         hitWeapon.gameObject.layer = 15; // stuck(physics)
-                        hitWeapon.CharCollisionDelay();
+                        hitWeapon.CharCollisionDelay(0.7f);
 
                         hitWeapon.gameObject.transform.parent = null;
                         Vector3 normal = collision.contacts[0].normal;

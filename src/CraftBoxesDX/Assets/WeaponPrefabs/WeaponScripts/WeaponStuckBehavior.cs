@@ -85,7 +85,7 @@ public class WeaponStuckBehavior : WeaponBehavior
                         {
                             if (collision.impactForceSum.magnitude > 2.5f)
                             {
-                                if (e.character.charState == Character.CharState.CS_NORMAL)
+                                if (e.character.charState == Character.CharState.CS_ANIM)
                                 {
                                     float targetPosx = Singleton<WeaponController>.Instance.targetWeapon.transform.transform.position.x;
                                     if (transform.position.x > targetPosx)
@@ -247,7 +247,7 @@ public class WeaponStuckBehavior : WeaponBehavior
             Vector3 force = (e.transform.position - transform.position).normalized;
             e.rigidbody.AddForce(force * 200, ForceMode.Acceleration);
 
-            if (e.character.charState == Character.CharState.CS_NORMAL)
+            if (e.character.charState == Character.CharState.CS_ANIM)
             {
                 float targetPosx = Singleton<WeaponController>.Instance.targetWeapon.transform.transform.position.x;
                 if (transform.position.x > targetPosx)
