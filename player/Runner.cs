@@ -166,6 +166,11 @@ public class Runner
 		if (ch != null)
 		{
 			Vector3 p = Camera.main.WorldToScreenPoint(ch.pelvis.position);
+			CharacterAnimation anim = ch.GetComponent<CharacterAnimation>();
+			AnimationClip[] clips = { ch.idleAnim, ch.leftHitAnim, ch.rightHitAnim };
+			AnimationClip playing = Array.Find(clips, c => ch.animation.IsPlaying(c.name));
+			playing = playing ?? Array.Find(anim.rndClips, c => ch.animation.IsPlaying(c.name)) ?? Array.Find(anim.rndLoopClips, c => c != null && ch.animation.IsPlaying(c.name)) ?? Array.Find(anim.rndEndClips, c => c != null && ch.animation.IsPlaying(c.name));
+			sb.AppendLine("playing " + (playing != null ? playing.name : "none"));
 			sb.AppendLine("character " + ch.charState + " " + ch.charAnimStae + " strength " + Mathf.RoundToInt(ch.percentStrength) + "% stuck " + ch.stuckWeapons.Count + " at " + Pos(p));
 		}
 		WeaponController wc = Find<WeaponController>();

@@ -157,6 +157,7 @@ public class Character : Singleton<Character>, ISlideListener
 		
 		GetComponent<CharacterGenerateDecals>().GenerageDecals();
 		m_characterAnimation.InitTime(5);
+		sliderController.AddListener(this);
 	}
 
 	
@@ -312,6 +313,7 @@ public class Character : Singleton<Character>, ISlideListener
 		}
 		
 		StopCoroutine("CoroutineReestablishStregth");
+		m_startReestablishStrength = false;
 		if(m_charState == CharState.CS_ANIM || m_charState == CharState.CS_WAKEUPING)
 		{
 			DropStuckWeapons();

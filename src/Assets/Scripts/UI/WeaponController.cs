@@ -141,6 +141,7 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener
 	public void OnSlideEnd(Vector3 pos)
 	{
 		character.isSlapped = true;
+		m_isSlideWeaponInit = false;
 	}
 	
 	public void SlideOnChar()
@@ -174,6 +175,7 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener
 		m_currWeaponName = setActiveWeaponNameOnStart;
 		
 		character.eventOnSlideOnChar += SlideOnChar;
+		sliderController.AddListener(this);
 	}
 	
 	void Update()
