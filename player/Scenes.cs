@@ -440,6 +440,7 @@ public static class Scenes
 	static GameObject Character()
 	{
 		GameObject root = new GameObject("Character");
+		CharacterAnimation charAnim = root.AddComponent<CharacterAnimation>();
 		Character character = root.AddComponent<Character>();
 		Animation anim = root.AddComponent<Animation>();
 		string[] clips = { "Idle", "HitLeft", "HitRight", "Scratch", "DanceStart", "DanceLoop", "DanceEnd", "Talk" };
@@ -456,7 +457,6 @@ public static class Scenes
 		character.allBodyFreezePositionZ = true;
 		character.strength = 100f;
 
-		CharacterAnimation charAnim = root.AddComponent<CharacterAnimation>();
 		charAnim.rndClips = new AnimationClip[] { c[3], c[4], c[7] };
 		charAnim.rndLoopClips = new AnimationClip[] { null, c[5], null };
 		charAnim.rndEndClips = new AnimationClip[] { null, c[6], null };
@@ -493,9 +493,11 @@ public static class Scenes
 			CharacterBone cb = bone.AddComponent<CharacterBone>();
 			cb.character = character;
 			cb.minImpactForce = 4f;
-			cb.minImpactForcePlaySpark = 6f;
+			cb.minImpactForcePlaySpark = 5f;
 			cb.powerDamage = (float)b[5];
 			cb.boneDecalSide = (bool)b[6] ? CharacterBone.BoneDecalSide.BDS_CUBE_SIDE : CharacterBone.BoneDecalSide.BDS_BACK_FRONT;
+			//the rig's axes: up to the front, forward to the character's left
+			bone.transform.localRotation = Quaternion.LookRotation(Vector3.left, Vector3.forward);
 			Body(bone, true);
 			Box(bone, (float)b[3], (float)b[4], 0.16f);
 			bone.AddComponent<Tweener>();
