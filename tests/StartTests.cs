@@ -14,7 +14,7 @@ public class StartTests
 		Assert.InRange(Game.Find<UISlider>().sliderValue, 0.4f, 0.5f);
 		Assert.NotNull(Game.Find<MoneyBar>());
 		Assert.Null(Game.Find<Character>());
-		Assert.Equal("UI Camera", Game.Find<MoneyBar>().transform.root.name);
+		Assert.Equal("UI Camera", Game.Find<MoneyBar>().transform.parent.parent.name);
 
 		string show = Game.Run("wait 4.5");
 		Assert.False(Game.Find<GuiPreLoad>().gameObject.activeSelf);

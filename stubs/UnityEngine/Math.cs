@@ -10,11 +10,9 @@ namespace UnityEngine
 		public float x, y;
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 		public static Vector2 zero => new Vector2(0, 0);
-		public static Vector2 one => new Vector2(1, 1);
 		public float sqrMagnitude => x * x + y * y;
 		public float magnitude => Mathf.Sqrt(x * x + y * y);
 		public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-		public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
 		public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
@@ -27,7 +25,6 @@ namespace UnityEngine
 		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
 		public override bool Equals(object o) => o is Vector2 v && x == v.x && y == v.y;
 		public override int GetHashCode() => HashCode.Combine(x, y);
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
 	}
 
 	public struct Vector3
@@ -47,7 +44,6 @@ namespace UnityEngine
 		public static Vector3 left => new Vector3(-1, 0, 0);
 		public static Vector3 right => new Vector3(1, 0, 0);
 		public static Vector3 forward => new Vector3(0, 0, 1);
-		public static Vector3 back => new Vector3(0, 0, -1);
 		public float sqrMagnitude => x * x + y * y + z * z;
 		public float magnitude => Mathf.Sqrt(x * x + y * y + z * z);
 		public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
@@ -59,11 +55,6 @@ namespace UnityEngine
 		public static float Angle(Vector3 from, Vector3 to) => Mathf.Acos(Mathf.Clamp(Dot(from.normalized, to.normalized), -1f, 1f)) * Mathf.Rad2Deg;
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-		public static Vector3 Project(Vector3 v, Vector3 onNormal)
-		{
-			float d = Dot(onNormal, onNormal);
-			return d < Mathf.Epsilon ? zero : onNormal * (Dot(v, onNormal) / d);
-		}
 		public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Min(a.z, b.z));
 		public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Mathf.Max(a.x, b.x), Mathf.Max(a.y, b.y), Mathf.Max(a.z, b.z));
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -76,7 +67,6 @@ namespace UnityEngine
 		public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 		public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
 		public override int GetHashCode() => HashCode.Combine(x, y, z);
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
 	}
 
 	public struct Vector4
@@ -85,7 +75,6 @@ namespace UnityEngine
 		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 		public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0);
 		public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
 	}
 
 	public struct Quaternion
@@ -150,7 +139,6 @@ namespace UnityEngine
 		public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 		public override bool Equals(object o) => o is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w;
 		public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
 
 		public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 		public static Quaternion Inverse(Quaternion q)
@@ -232,7 +220,7 @@ namespace UnityEngine
 			return Normalize(new Quaternion(a.x * sa + b.x * sb, a.y * sa + b.y * sb, a.z * sa + b.z * sb, a.w * sa + b.w * sb));
 		}
 
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
+		static Quaternion Lerp(Quaternion a, Quaternion b, float t)
 		{
 			t = Mathf.Clamp01(t);
 			if (Dot(a, b) < 0) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
@@ -267,18 +255,6 @@ namespace UnityEngine
 			};
 		}
 
-		// OpenGL-style projections as Unity's camera uses (camera space looks along -z)
-		public static Matrix4x4 Perspective(float fov, float aspect, float near, float far)
-		{
-			float f = 1f / Mathf.Tan(fov * Mathf.Deg2Rad * 0.5f);
-			return new Matrix4x4 { m00 = f / aspect, m11 = f, m22 = (far + near) / (near - far), m23 = 2 * far * near / (near - far), m32 = -1 };
-		}
-		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float near, float far) => new Matrix4x4
-		{
-			m00 = 2 / (right - left), m11 = 2 / (top - bottom), m22 = -2 / (far - near),
-			m03 = -(right + left) / (right - left), m13 = -(top + bottom) / (top - bottom), m23 = -(far + near) / (far - near), m33 = 1
-		};
-
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
 		{
 			Matrix4x4 r = new Matrix4x4();
@@ -287,25 +263,10 @@ namespace UnityEngine
 					r[i, j] = a[i, 0] * b[0, j] + a[i, 1] * b[1, j] + a[i, 2] * b[2, j] + a[i, 3] * b[3, j];
 			return r;
 		}
-		public static Vector4 operator *(Matrix4x4 m, Vector4 v) => new Vector4(
-			m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-			m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-			m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-			m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			Vector4 r = this * new Vector4(p.x, p.y, p.z, 1);
-			return r.w != 0 ? new Vector3(r.x / r.w, r.y / r.w, r.z / r.w) : new Vector3(r.x, r.y, r.z);
-		}
 		public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
 			m00 * p.x + m01 * p.y + m02 * p.z + m03,
 			m10 * p.x + m11 * p.y + m12 * p.z + m13,
 			m20 * p.x + m21 * p.y + m22 * p.z + m23);
-		public Vector3 MultiplyVector(Vector3 v) => new Vector3(
-			m00 * v.x + m01 * v.y + m02 * v.z,
-			m10 * v.x + m11 * v.y + m12 * v.z,
-			m20 * v.x + m21 * v.y + m22 * v.z);
 
 		// general inverse (Gauss-Jordan, partial pivoting); zero when singular, as Unity
 		public Matrix4x4 inverse
@@ -347,19 +308,12 @@ namespace UnityEngine
 		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 		public static Color white => new Color(1, 1, 1, 1);
-		public static Color black => new Color(0, 0, 0, 1);
-		public static Color red => new Color(1, 0, 0, 1);
-		public static Color green => new Color(0, 1, 0, 1);
-		public static Color blue => new Color(0, 0, 1, 1);
 		public static Color clear => new Color(0, 0, 0, 0);
-		public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
 		public static Color Lerp(Color x, Color y, float t)
 		{
 			t = Mathf.Clamp01(t);
 			return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
 		}
-		public static Color operator *(Color x, Color y) => new Color(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
-		public static Color operator *(Color x, float d) => new Color(x.r * d, x.g * d, x.b * d, x.a * d);
 		public static bool operator ==(Color x, Color y)
 		{
 			float dr = x.r - y.r, dg = x.g - y.g, db = x.b - y.b, da = x.a - y.a;
@@ -368,14 +322,12 @@ namespace UnityEngine
 		public static bool operator !=(Color x, Color y) => !(x == y);
 		public override bool Equals(object o) => o is Color c && r == c.r && g == c.g && b == c.b && a == c.a;
 		public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
 	}
 
 	public static class Mathf
 	{
 		public const float PI = (float)Math.PI;
 		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Epsilon = float.Epsilon;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
@@ -392,19 +344,11 @@ namespace UnityEngine
 		public static float Sin(float f) => (float)Math.Sin(f);
 		public static float Cos(float f) => (float)Math.Cos(f);
 		public static float Tan(float f) => (float)Math.Tan(f);
-		public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
 		public static float Acos(float f) => (float)Math.Acos(f);
-		public static float Asin(float f) => (float)Math.Asin(f);
-		public static float Sqrt(float f) => (float)Math.Sqrt(f);
-		public static float Pow(float f, float p) => (float)Math.Pow(f, p);
 		public static float Sign(float f) => f >= 0 ? 1f : -1f;
-		public static float Floor(float f) => (float)Math.Floor(f);
-		public static int FloorToInt(float f) => (int)Math.Floor(f);
+		public static float Sqrt(float f) => (float)Math.Sqrt(f);
 		// Unity rounds half to even (Math.Round)
-		public static float Round(float f) => (float)Math.Round(f);
 		public static int RoundToInt(float f) => (int)Math.Round(f);
-		public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8);
-		public static float MoveTowards(float current, float target, float maxDelta) => Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
 	}
 
 	// one seeded generator, so runs repeat; the host reseeds with Random.seed
@@ -422,17 +366,6 @@ namespace UnityEngine
 		public static float Range(float min, float max) => min + (max - min) * value;
 		// max excluded
 		public static int Range(int min, int max) => min >= max ? min : m_rng.Next(min, max);
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					Vector3 v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-					if (v.sqrMagnitude <= 1f) return v;
-				}
-			}
-		}
 	}
 
 	public struct Ray
@@ -441,8 +374,6 @@ namespace UnityEngine
 		public Ray(Vector3 origin, Vector3 direction) { m_origin = origin; m_direction = direction.normalized; }
 		public Vector3 origin { get => m_origin; set => m_origin = value; }
 		public Vector3 direction { get => m_direction; set => m_direction = value.normalized; }
-		public Vector3 GetPoint(float distance) => m_origin + m_direction * distance;
-		public override string ToString() => "Origin: " + m_origin + ", Dir: " + m_direction;
 	}
 
 	public struct Bounds
@@ -465,7 +396,6 @@ namespace UnityEngine
 			Vector3 lo = min, hi = max, olo = o.min, ohi = o.max;
 			return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
 		}
-		public bool IntersectRay(Ray ray) => IntersectRay(ray, out float d);
 		// slab test; distance along the ray to the entry point, 0 when the origin is inside
 		public bool IntersectRay(Ray ray, out float distance)
 		{
@@ -489,10 +419,6 @@ namespace UnityEngine
 			distance = Math.Max(tmin, 0f);
 			return true;
 		}
-		public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
-		public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-		public void Expand(float amount) => m_extents += Vector3.one * (amount * 0.5f);
-		public override string ToString() => "Center: " + m_center + ", Extents: " + m_extents;
 	}
 
 	public struct LayerMask

@@ -69,7 +69,6 @@ namespace UnityEngine
 			m_names.Add(newName);
 		}
 
-		public int GetClipCount() => m_clips.Count;
 
 		private List<AnimationState> States()
 		{
@@ -293,12 +292,6 @@ namespace UnityEngine
 			int i = m_properties.IndexOf(propertyName);
 			if (i >= 0)
 				m_values[i] = value;
-		}
-
-		public float GetFloat(string propertyName)
-		{
-			int i = m_properties.IndexOf(propertyName);
-			return i >= 0 ? m_values[i] : 0f;
 		}
 	}
 

@@ -173,16 +173,6 @@ namespace UnityEngine
 		{
 			Engine.StopCoroutines(this, methodName);
 		}
-
-		public void StopAllCoroutines()
-		{
-			Engine.StopCoroutines(this, null);
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
 	}
 
 	public class YieldInstruction
@@ -391,12 +381,6 @@ namespace UnityEngine
 		}
 	}
 
-	public enum Space
-	{
-		World,
-		Self
-	}
-
 	public class Transform : Component, IEnumerable
 	{
 		[NonSerialized] internal Vector3 m_localPosition;
@@ -408,7 +392,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
 		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
 		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; } }
-		public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
 
 		public Matrix4x4 localToWorldMatrix
 		{
@@ -441,7 +424,6 @@ namespace UnityEngine
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
 
 		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
-		public Transform root { get { return m_parent == null ? this : m_parent.root; } }
 		public int childCount { get { return m_children.Count; } }
 
 		public Transform GetChild(int index)
@@ -452,6 +434,11 @@ namespace UnityEngine
 		public IEnumerator GetEnumerator()
 		{
 			return new List<Transform>(m_children).GetEnumerator();
+		}
+
+		public void Rotate(Vector3 eulerAngles)
+		{
+			m_localRotation = m_localRotation * Quaternion.Euler(eulerAngles);
 		}
 
 		public void SetParent(Transform p, bool worldPositionStays = true)
@@ -476,27 +463,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self)
-		{
-			Quaternion q = Quaternion.Euler(eulerAngles);
-			if (relativeTo == Space.Self)
-			{
-				m_localRotation = m_localRotation * q;
-			}
-			else
-			{
-				rotation = q * rotation;
-			}
-		}
 
-		public void Rotate(float x, float y, float z)
-		{
-			Rotate(new Vector3(x, y, z));
-		}
-
-		public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
-		public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 	}
 }

@@ -225,11 +225,6 @@ namespace UnityEngine
 			m_ignore[layer1 * 32 + layer2] = m_ignore[layer2 * 32 + layer1] = ignore;
 		}
 
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-		{
-			return m_ignore[layer1 * 32 + layer2];
-		}
-
 		// a new run: layer matrix, touching pairs and gravity back to the start
 		public static void Reset()
 		{

@@ -51,11 +51,6 @@ namespace UnityEngine
 		public static Touch[] touches { get { return (Touch[])s_touches.Clone(); } }
 		public static Vector3 mousePosition { get { return s_mousePosition; } }
 
-		public static Touch GetTouch(int index)
-		{
-			return s_touches[index];
-		}
-
 		public static bool GetKeyDown(KeyCode key)
 		{
 			return s_keys.Contains(key);
@@ -113,11 +108,6 @@ namespace UnityEngine
 			Save();
 		}
 
-		public static bool HasKey(string key)
-		{
-			return s_ints.ContainsKey(key);
-		}
-
 		public static void Save()
 		{
 			if (s_path != null)
@@ -147,7 +137,6 @@ namespace UnityEngine
 	{
 		public static RuntimePlatform platform { get { return Engine.Platform; } }
 		public static string dataPath { get { return "/app/Data"; } }
-		public static string loadedLevelName { get { return Engine.LoadedScene; } }
 
 		public static void Quit()
 		{
@@ -165,11 +154,6 @@ namespace UnityEngine
 		public static void Log(object message)
 		{
 			Engine.Log(message == null ? "Null" : message.ToString());
-		}
-
-		public static void LogWarning(object message)
-		{
-			Engine.Log("WARNING " + message);
 		}
 
 		public static void LogError(object message)
