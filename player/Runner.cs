@@ -119,19 +119,24 @@ public class Runner
 		return p.x >= 0 && p.x <= Engine.ScreenWidth && p.y >= 0 && p.y <= Engine.ScreenHeight;
 	}
 
-	//screen position of an active GUI object with an enabled collider
+	//an active GUI object with an enabled collider, and its screen position
+	static bool IsGuiButton(Collider c, out Vector3 pos)
+	{
+		pos = Vector3.zero;
+		if (!c.enabled || !c.gameObject.activeInHierarchy || c.gameObject.layer != Scenes.LayerGui || UICamera.currentCamera == null)
+		{
+			return false;
+		}
+		pos = UICamera.currentCamera.WorldToScreenPoint(c.transform.position);
+		return true;
+	}
+
+	//screen position of the first GUI button of that name, when it is on screen
 	static bool Clickable(string name, out Vector3 pos)
 	{
 		pos = Vector3.zero;
-		foreach (Collider c in Engine.Live<Collider>())
-		{
-			if (c.name == name && c.enabled && c.gameObject.activeInHierarchy && c.gameObject.layer == Scenes.LayerGui && UICamera.currentCamera != null)
-			{
-				pos = UICamera.currentCamera.WorldToScreenPoint(c.transform.position);
-				return OnScreen(pos);
-			}
-		}
-		return false;
+		Collider c = Engine.Live<Collider>().Find(col => col.name == name && IsGuiButton(col, out _));
+		return c != null && IsGuiButton(c, out pos) && OnScreen(pos);
 	}
 
 	public static string Show()
@@ -156,7 +161,7 @@ public class Runner
 		foreach (Collider c in Engine.Live<Collider>())
 		{
 			Vector3 p;
-			if (c.gameObject.layer == Scenes.LayerGui && Clickable(c.name, out p) && c.GetComponent<StoreController>() == null && c.GetComponent<GuiPopupWindow>() == null)
+			if (IsGuiButton(c, out p) && OnScreen(p) && c.GetComponent<StoreController>() == null && c.GetComponent<GuiPopupWindow>() == null)
 			{
 				clicks.Append(" " + c.name + " " + Pos(p));
 			}

@@ -112,8 +112,9 @@ public static class Scenes
 
 		GameObject preload = Obj("Preload", uiCamera, 0f, 0f, 20f, LayerGui);
 		GuiPreLoad guiPreLoad = preload.AddComponent<GuiPreLoad>();
-		guiPreLoad.prefabCoreGui = CoreGui();
-		guiPreLoad.prefabCharacter = Character();
+		Weapon[] weapons = Weapons();
+		guiPreLoad.prefabCoreGui = CoreGui(weapons);
+		guiPreLoad.prefabCharacter = Character(weapons);
 		guiPreLoad.prefabLocation = Location();
 		Obj("ProgressBar", preload, 0f, -200f, 0f, LayerGui).AddComponent<UISlider>().sliderValue = 0f;
 		TweenColor fade = Sprite("Logo", preload, 0f, 0f, "Logo").gameObject.AddComponent<TweenColor>();
@@ -144,7 +145,7 @@ public static class Scenes
 	}
 
 	//Prefab "CoreGUI": GUI objects at their screen pixels in front of the GUI camera, the rest to the root
-	static GameObject CoreGui()
+	static GameObject CoreGui(Weapon[] weapons)
 	{
 		GameObject core = new GameObject("CoreGUI");
 		GameObject gui = Obj("Screen", null, 0f, 0f, -990f);
@@ -191,7 +192,7 @@ public static class Scenes
 		Message(Button("MoreAppsButton", gui, -430f, 210f, 80f, 50f), input, "MoreApps");
 
 		inputController.guiPopupWindow = Popup(gui);
-		Store(gui, brief, flurry);
+		Store(gui, brief, weapons);
 
 		core.AddComponent<LoadCoreGUI>().guiLayer = LayerGui;
 		GameObject[] objects = { input, flurry, briefing, gui };
@@ -228,7 +229,7 @@ public static class Scenes
 	}
 
 	//the store: off screen to the left until it slides in by increaseStoreTarget
-	static void Store(GameObject gui, BriefingController brief, GameObject flurry)
+	static void Store(GameObject gui, BriefingController brief, Weapon[] weapons)
 	{
 		GameObject storeObj = Button("Store", gui, -630f, 0f, 285f, 640f);
 		StoreController store = storeObj.AddComponent<StoreController>();
@@ -265,7 +266,6 @@ public static class Scenes
 			brief.storeColliderDisabled = Add(brief.storeColliderDisabled, tab.collider);
 		}
 
-		Weapon[] weapons = Weapons();
 		string[] kinds = { "HitButton", "StuckButton", "ExplodeButton", "ShootButton" };
 		for (int k = 0; k < kinds.Length; k++)
 		{
@@ -325,8 +325,6 @@ public static class Scenes
 		return result;
 	}
 
-	static Weapon[] s_weapons;
-
 	//one weapon prefab of each kind, named as the store buttons name them
 	static Weapon[] Weapons()
 	{
@@ -380,8 +378,7 @@ public static class Scenes
 		launcher.bulletObject = Bullet("Grenade", true, 0.1f, explodeParticle, mask);
 
 		WeaponBehavior[] all = { brick, anvil, knife, bomb, gun, launcher };
-		s_weapons = System.Array.ConvertAll(all, b => b.GetComponent<Weapon>());
-		return s_weapons;
+		return System.Array.ConvertAll(all, b => b.GetComponent<Weapon>());
 	}
 
 	static T NewWeapon<T>(string name, Weapon.WeaponType type, int money, int price, float damage) where T : WeaponBehavior
@@ -437,7 +434,7 @@ public static class Scenes
 	}
 
 	//Prefab "Character": 11 bones as direct children of the root, standing 1 unit tall at the origin
-	static GameObject Character()
+	static GameObject Character(Weapon[] prefabs)
 	{
 		GameObject root = new GameObject("Character");
 		CharacterAnimation charAnim = root.AddComponent<CharacterAnimation>();
@@ -551,7 +548,7 @@ public static class Scenes
 		Body(jointObject, true);
 
 		WeaponController weapons = root.AddComponent<WeaponController>();
-		weapons.weapons = s_weapons;
+		weapons.weapons = prefabs;
 		weapons.setActiveWeaponNameOnStart = "Brick";
 		weapons.character = character;
 		weapons.minDistToCharacter = 0.8f;
