@@ -55,6 +55,25 @@ public class LifeTests
 	}
 
 	[Fact]
+	public void IdleClipsAfterACutTalk()
+	{
+		Game.Start();
+		CharacterAnimation anim = Game.Find<CharacterAnimation>();
+		//a hit cuts the talk clip and its phrase; the next clip plays on
+		Assert.Contains("playing Talk", Until("playing Talk", 40f));
+		Game.Run("tap 150 300");
+		Assert.Contains("playing Scratch", Until("playing Scratch", 15f));
+		Assert.Contains("playing Scratch", Game.Run("wait 1"));
+		//with no talk clip (a negative talkIndex) the others are picked
+		anim.talkIndex = -1;
+		for (int i = 0; i < 20; i++)
+		{
+			anim.PlayAnim();
+		}
+		Assert.Contains("errors 0", Game.Run());
+	}
+
+	[Fact]
 	public void DeathScreamAndWakeUpSound()
 	{
 		Game.Start();
@@ -99,6 +118,29 @@ public class LifeTests
 		Assert.Contains("decals 0", Game.Run("click HeartButton"));
 		ch.Damage(head, 1f, point, Vector3.down);
 		Assert.Contains("decals 1", Game.Run());
+	}
+
+	[Fact]
+	public void DecalsPastMaxDecals()
+	{
+		Game.Start();
+		DecalSystem decals = DecalSystem.Instance;
+		Character ch = Game.Find<Character>();
+		Mesh mesh = Game.Find<Edelweiss.DecalSystem.DS_SkinnedDecals>().SkinnedDecalsMeshRenderers[0].SkinnedMeshRenderer.sharedMesh;
+		//one past the most: the oldest (the pelvis' front) goes, a colour a vertex stays
+		decals.maxDecals = 28;
+		decals.GenerateDecal(ch.model, ch.pelvis, Camera.main.WorldToViewportPoint(ch.pelvis.position), DecalSystem.SideDecal.SD_FRONT);
+		Assert.Equal(28 * 4, mesh.vertexCount);
+		Assert.Equal(mesh.vertexCount, mesh.colors.Length);
+		//the pelvis' front shows the new decal, the last one
+		decals.AddDecal(ch.pelvis, DecalSystem.SideDecal.SD_FRONT);
+		Assert.Equal(1f, mesh.colors[mesh.vertexCount - 1].a);
+		Assert.Contains("decals 1", Game.Run());
+		//a target without decals shows none
+		decals.AddDecal(ch.transform, DecalSystem.SideDecal.SD_FRONT);
+		decals.HideAllDecals();
+		Assert.Contains("decals 0", Game.Run());
+		Assert.Contains("errors 0", Game.Run());
 	}
 
 	[Fact]

@@ -99,7 +99,7 @@ public class CharacterAnimation : Singleton<CharacterAnimation>
 	{
 		int rndIndexClip = Random.Range(0, rndClips.Length);
 		
-		if(Random.Range(0, 3) == 1)
+		if(talkIndex >= 0 && Random.Range(0, 3) == 1)
 		{
 			rndIndexClip = talkIndex;
 		}
@@ -127,6 +127,7 @@ public class CharacterAnimation : Singleton<CharacterAnimation>
 		{
 			animation.Stop(m_currentClip.name);
 			m_characterAudio.source.Stop();
+			m_isPlayPhrase = false;
 			m_currentClip = null;
 			enabled = false;
 		}

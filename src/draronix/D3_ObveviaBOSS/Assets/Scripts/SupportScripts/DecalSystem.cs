@@ -81,6 +81,7 @@ public class DecalSystem : Singleton<DecalSystem> {
 	   }
 		
 		m_VertexColors.Clear();
+		m_BoundDecalProjectors.Clear();
 	   m_Decals.UpdateSkinnedDecalsMeshes(m_DecalsMesh);
 	}
 	
@@ -89,9 +90,11 @@ public class DecalSystem : Singleton<DecalSystem> {
 	   if(m_DecalProjectors.Count >= maxDecals){
 		  SkinnedDecalProjector dP = m_DecalProjectors[0];
 		  m_VertexColors.RemoveRange(0, dP.DecalsMeshUpperVertexIndex + 1);
-		  m_VertexColors.RemoveRange(0, dP.DecalsMeshUpperVertexIndex + 1);
 		  m_DecalProjectors.RemoveAt(0);
 		  m_DecalsMesh.RemoveProjector(dP);
+		  foreach (List<DirectionDecals> list in m_BoundDecalProjectors.Values){
+			 list.RemoveAll(d => d.decalProjector == dP);
+		  }
 	   }
 		
 		
@@ -183,7 +186,8 @@ public class DecalSystem : Singleton<DecalSystem> {
 	}
 	
 	public void AddDecal(Transform decalTarget, SideDecal sideDecal){
-		List<DirectionDecals> listDecals = m_BoundDecalProjectors[decalTarget];
+		List<DirectionDecals> listDecals = null;
+		m_BoundDecalProjectors.TryGetValue(decalTarget, out listDecals);
 		if (listDecals != null){
 			foreach (DirectionDecals decal in listDecals){	
 				if (decal.sideDecal == sideDecal){
