@@ -43,6 +43,15 @@ public class CharacterTests
 		Assert.Contains("playing HitLeft", show);
 		Assert.Contains("strength 98%", show);
 		Assert.Contains("label MoneyLabel: 1010$", show);
+		//a swipe that rests a frame on the way still slaps
+		Game.Run("wait 1");
+		Touch(250, 330, TouchPhase.Began);
+		Touch(250, 330, TouchPhase.Stationary);
+		Touch(480, 330, TouchPhase.Moved, 3);
+		Touch(480, 330, TouchPhase.Ended);
+		show = Game.Run("wait 0.1");
+		Assert.Contains("playing HitRight", show);
+		Assert.Contains("strength 97%", show);
 		Assert.Contains("errors 0", show);
 	}
 
@@ -242,6 +251,15 @@ public class CharacterTests
 		//a tap near the character throws nothing
 		Game.Run("tap 680 200");
 		Assert.Empty(Engine.Live<Weapon>());
+		//a touch lifted while weapon control is off leaves the next tap its throw
+		InputController input = Game.Find<InputController>();
+		Touch(150, 500, TouchPhase.Began);
+		input.isWeaponControlEnabled = false;
+		Touch(150, 500, TouchPhase.Ended);
+		input.isWeaponControlEnabled = true;
+		Game.Run("wait 1", "tap 150 300");
+		Assert.Single(Engine.Live<Weapon>());
+		Game.Run("wait 3");
 		//each slide from far away throws one that follows the finger for 0.5 s
 		for (int slide = 0; slide < 2; slide++)
 		{
@@ -303,11 +321,14 @@ public class CharacterTests
 		WeaponController weapons = Game.Find<WeaponController>();
 		Weapon far = weapons.InitWeapon(new Vector3(1.4f, 1.2f, 0f), Vector3.zero, Vector3.zero, false);
 		Weapon near = weapons.InitWeapon(new Vector3(1.45f, 1.3f, 0f), Vector3.zero, Vector3.zero, false);
+		Weapon brick = System.Array.Find(weapons.weapons, w => w.name == "Brick").InitWeapon(new Vector3(1.4f, 2.8f, 0f), Vector3.zero, Vector3.zero, false);
 		//a bomb in the radius of another goes off too; the character is out of it
 		far.GetComponent<WeaponExplodeBehavior>().Explode();
 		Assert.False(near.renderers[0].enabled);
 		string show = Game.Run();
 		Assert.Contains("character CS_ANIM CAS_IDLE strength 100%", show);
+		//a brick above them, out of their radius, is left alone
+		Assert.Equal(Scenes.LayerWeapon, brick.gameObject.layer);
 		//exploding twice on the character damages (30) and earns (10) once
 		Weapon bomb = weapons.InitWeapon(new Vector3(0f, 0.5f, 0f), Vector3.zero, Vector3.zero, false);
 		bomb.GetComponent<WeaponExplodeBehavior>().Explode();
@@ -335,6 +356,17 @@ public class CharacterTests
 			}
 		}
 		Assert.True(bullets.Count > 40);
+		//a gun with two burst targets fires its burst from them
+		WeaponShotBehavior gun = Game.Find<WeaponShotBehavior>();
+		gun.bulletTargets = new Transform[] { gun.bulletTargets[0], gun.bulletTargets[1] };
+		bullets.Clear();
+		for (int i = 0; i < 10; i++)
+		{
+			Touch(150, 300, TouchPhase.Stationary);
+			bullets.UnionWith(Engine.Live<WeaponBullet>());
+		}
+		Assert.Equal(8, bullets.Count);
+		Assert.Equal(0, Engine.ErrorCount);
 	}
 
 	[Fact]

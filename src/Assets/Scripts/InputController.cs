@@ -339,6 +339,10 @@ public class InputController : Singleton<InputController>
 
 							m_weaponTouchIndex = -1;
 						}
+						else if(touch.fingerId == m_weaponTouchIndex)
+						{
+							m_weaponTouchIndex = -1;
+						}
 						break;
 					case TouchPhase.Stationary:
 					case TouchPhase.Moved:

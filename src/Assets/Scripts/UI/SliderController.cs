@@ -98,7 +98,7 @@ public class SliderController : MonoBehaviour, ISlideSender
 					m_isSliding = true;
 				}			
 			}
-			else 
+			else if (touch.phase != TouchPhase.Stationary)
 			{
 				m_isDown = false;
 				

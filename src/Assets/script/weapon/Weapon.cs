@@ -125,7 +125,7 @@ public class Weapon : MonoBehaviour
 				rigidbody.useGravity = true;
 			}
 			else
-			if (Input.touchCount > 0)
+			if (Input.touchCount > sliderTouch.idTouch)
 			{
 				if (Input.touches[sliderTouch.idTouch].phase == TouchPhase.Moved)
 				{

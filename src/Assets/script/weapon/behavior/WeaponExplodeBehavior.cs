@@ -50,7 +50,7 @@ public class WeaponExplodeBehavior : WeaponBehavior
 			}
 			
 			Ray ray = new Ray(transform.position, Vector3.up);
-			RaycastHit[] hits = Physics.SphereCastAll(ray, explodeRadius, explodeRadius, mask);
+			RaycastHit[] hits = Physics.SphereCastAll(ray, explodeRadius, 0, mask);
 			
 			uint count = 0;
 

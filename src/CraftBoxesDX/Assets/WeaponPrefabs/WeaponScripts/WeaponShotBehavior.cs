@@ -116,11 +116,11 @@ public class WeaponShotBehavior : WeaponBehavior
     public IEnumerator CreateBullets()
     {
         yield return new WaitForSeconds(UnityEngine.Random.Range(0.03f, 0.05f));
-        CreateBullet((transform.forward * -1), 2);
+        CreateBullet((transform.forward * -1), 2 % bulletTargets.Length);
         yield return new WaitForSeconds(UnityEngine.Random.Range(0.03f, 0.05f));
-        CreateBullet((transform.forward * -1), 1);
+        CreateBullet((transform.forward * -1), 1 % bulletTargets.Length);
         yield return new WaitForSeconds(UnityEngine.Random.Range(0.03f, 0.05f));
-        CreateBullet((transform.forward * -1), 3);
+        CreateBullet((transform.forward * -1), 3 % bulletTargets.Length);
         yield break;
 
     }
