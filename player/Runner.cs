@@ -146,9 +146,9 @@ public class Runner
 		Camera gui = UICamera.currentCamera;
 		foreach (UIWidget w in Engine.Live<UIWidget>())
 		{
-			if (w.enabled && w.gameObject.activeInHierarchy && gui != null && OnScreen(gui.WorldToScreenPoint(w.transform.position)))
+			if ((w is UILabel || w is UISprite) && w.enabled && w.gameObject.activeInHierarchy && gui != null && OnScreen(gui.WorldToScreenPoint(w.transform.position)))
 			{
-				sb.AppendLine(w is UILabel ? "label " + w.name + ": " + ((UILabel)w).text : w is UISprite ? "sprite " + w.name + ": " + ((UISprite)w).spriteName : "");
+				sb.AppendLine(w is UILabel ? "label " + w.name + ": " + ((UILabel)w).text : "sprite " + w.name + ": " + ((UISprite)w).spriteName);
 			}
 		}
 		BriefingController brief = Find<BriefingController>();
@@ -206,6 +206,6 @@ public class Runner
 			sb.AppendLine("decals " + shown);
 		}
 		sb.Append("errors " + Engine.ErrorCount);
-		return sb.ToString().Replace("\n\n", "\n");
+		return sb.ToString();
 	}
 }

@@ -163,6 +163,9 @@ public class GuiTests
 		Game.Run("quit");
 		Assert.Contains("sound=1", Game.Saved());
 		Assert.Equal(0, Engine.ErrorCount);
+		//started again with sound off: the button shows it
+		Game.Start("WasBriefing=1\nsound=0");
+		Assert.Contains("sprite SoundBackground: SoundOff", Game.Run());
 	}
 
 	[Fact]

@@ -54,7 +54,7 @@ public class Shadow : MonoBehaviour
 		transform.position = tempPos;
 
 		float yAlpha = 1.0f - Mathf.Abs(transform.position.y - (targetCenter.position.y - 0.4f));		
-		if(yAlpha >= 0 || yAlpha <= 1)
+		if(yAlpha >= 0 && yAlpha <= 1)
 		{
 			m_color = m_material.color;
 			m_color.a = yAlpha;

@@ -27,10 +27,12 @@ public class GuiSoundButton : MonoBehaviour
 		if (isSoundEnabled == 1) 
 		{
 			IsSoundEnabled = true;
+			background.spriteName = spriteNameOn;
 		}
 		else 
 		{
 			IsSoundEnabled = false;
+			background.spriteName = spriteNameOff;
 		}
 	}
 	

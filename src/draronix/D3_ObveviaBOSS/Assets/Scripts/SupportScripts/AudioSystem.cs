@@ -33,7 +33,7 @@ public class AudioSystem : Singleton<AudioSystem> {
 	
 	void Update () {
 		if (playSources.Count > 0){
-			for (int i = 0; i < playSources.Count; i++){
+			for (int i = playSources.Count - 1; i >= 0; i--){
 				AudioSource source = playSources[i];
 				if (!source.isPlaying){
 					playSources.Remove(source);
