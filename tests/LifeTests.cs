@@ -17,10 +17,16 @@ public class LifeTests
 		return show;
 	}
 
+	//the mesh the decals are drawn with
+	static Mesh DecalsMesh()
+	{
+		return Game.Find<Edelweiss.DecalSystem.DS_SkinnedDecals>().SkinnedDecalsMeshRenderers[0].SkinnedMeshRenderer.sharedMesh;
+	}
+
 	//world centres of the decals shown (a run of 4 vertices each)
 	static Vector3[] Decals()
 	{
-		Mesh mesh = Game.Find<Edelweiss.DecalSystem.DS_SkinnedDecals>().SkinnedDecalsMeshRenderers[0].SkinnedMeshRenderer.sharedMesh;
+		Mesh mesh = DecalsMesh();
 		Color[] c = mesh.colors;
 		Vector3[] v = mesh.vertices;
 		return Enumerable.Range(0, c.Length / 4).Where(i => c[i * 4].a > 0.5f).Select(i => (v[i * 4] + v[i * 4 + 2]) * 0.5f).ToArray();
@@ -126,7 +132,7 @@ public class LifeTests
 		Game.Start();
 		DecalSystem decals = DecalSystem.Instance;
 		Character ch = Game.Find<Character>();
-		Mesh mesh = Game.Find<Edelweiss.DecalSystem.DS_SkinnedDecals>().SkinnedDecalsMeshRenderers[0].SkinnedMeshRenderer.sharedMesh;
+		Mesh mesh = DecalsMesh();
 		//one past the most: the oldest (the pelvis' front) goes, a colour a vertex stays
 		decals.maxDecals = 28;
 		decals.GenerateDecal(ch.model, ch.pelvis, Camera.main.WorldToViewportPoint(ch.pelvis.position), DecalSystem.SideDecal.SD_FRONT);
@@ -137,10 +143,11 @@ public class LifeTests
 		Assert.Equal(1f, mesh.colors[mesh.vertexCount - 1].a);
 		Assert.Contains("decals 1", Game.Run());
 		//a target without decals shows none
-		decals.AddDecal(ch.transform, DecalSystem.SideDecal.SD_FRONT);
 		decals.HideAllDecals();
-		Assert.Contains("decals 0", Game.Run());
-		Assert.Contains("errors 0", Game.Run());
+		decals.AddDecal(ch.transform, DecalSystem.SideDecal.SD_FRONT);
+		string show = Game.Run();
+		Assert.Contains("decals 0", show);
+		Assert.Contains("errors 0", show);
 	}
 
 	[Fact]
