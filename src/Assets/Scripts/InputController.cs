@@ -245,15 +245,15 @@ public class InputController : Singleton<InputController>
 		    {
 				if(!isFocus)
 				{
-				    if (isRagdollControlEnabled && m_character.charState != Character.CharState.CS_RAGDOLL_DRAG && m_character.PickRagdoll((Vector3)touch.position)
-				        && m_character.UpdatePickRagdoll((Vector3)touch.position))
+				    if (isRagdollControlEnabled && m_character.charState != Character.CharState.CS_RAGDOLL_DRAG && m_character.PickRagdoll(touch.position)
+				        && m_character.UpdatePickRagdoll(touch.position))
 				    {
 					    m_rabdolDragTouchIndex = touch.fingerId;
 						m_character.SetState(Character.CharState.CS_RAGDOLL_DRAG);
 						isRabdollControl = true;
 				    }
 				    
-					if (!isRabdollControl && isWeaponControlEnabled && !m_weaponController.IsClosePositionToChar((Vector3)touch.position))
+					if (!isRabdollControl && isWeaponControlEnabled && !m_weaponController.IsClosePositionToChar(touch.position))
 					{
 				    	Weapon weapon = m_weaponController.GetCurrentWeapon();
 						bool isTouchShotWeapon = false;
@@ -261,7 +261,7 @@ public class InputController : Singleton<InputController>
 						{
 					    	if (weapon != null && weapon.type == Weapon.WeaponType.WT_SHOOT)
 							{
-								m_weaponController.ShotWeaponUpdate((Vector3)touch.position, true);
+								m_weaponController.ShotWeaponUpdate(touch.position, true);
 								m_weaponTouchIndex = touch.fingerId;
 								isTouchShotWeapon = true;
 							}
@@ -269,7 +269,7 @@ public class InputController : Singleton<InputController>
 							if(!isTouchShotWeapon)
 							{
 								m_weaponTouchIndex = touch.fingerId;
-								m_weaponTouchBeganPos = (Vector3)touch.position;
+								m_weaponTouchBeganPos = touch.position;
 								m_weaponTouchBeganTime = Time.time;
 							}
 						}
@@ -305,14 +305,14 @@ public class InputController : Singleton<InputController>
 								{
 									bool isShot = false;
 
-									float screenDist = Vector3.Distance((Vector3)touch.position, m_weaponTouchBeganPos);
+									float screenDist = Vector3.Distance(touch.position, m_weaponTouchBeganPos);
 									if(Time.time - m_weaponTouchBeganTime < 0.9f)
 									{
 										if(screenDist > 25.0f)
 										{
 											if(!m_isInitWeapon || m_rabdolDragTouchIndex >= 0)
 											{
-												m_weaponController.InitWeapon((Vector3)touch.position, m_weaponTouchBeganPos);
+												m_weaponController.InitWeapon(touch.position, m_weaponTouchBeganPos);
 												m_isInitWeapon = true;
 											}
 											isShot = true;
@@ -330,7 +330,7 @@ public class InputController : Singleton<InputController>
 									{
 										if(!m_isInitWeapon || m_rabdolDragTouchIndex >= 0)
 										{
-											m_weaponController.InitWeapon((Vector3)touch.position);
+											m_weaponController.InitWeapon(touch.position);
 											m_isInitWeapon = true;
 										}
 									}
@@ -350,7 +350,7 @@ public class InputController : Singleton<InputController>
 						{
 							if(isRagdollControlEnabled && m_character.charState == Character.CharState.CS_RAGDOLL_DRAG && touch.phase == TouchPhase.Moved)
 							{
-	            				m_character.UpdateDragRagdoll((Vector3)touch.position);
+	            				m_character.UpdateDragRagdoll(touch.position);
 							}
 						}
 						else if(isWeaponControlEnabled && m_weaponTouchIndex == touch.fingerId)
@@ -358,7 +358,7 @@ public class InputController : Singleton<InputController>
 							Weapon weapon = m_weaponController.GetCurrentWeapon();
 							if (weapon != null && weapon.type == Weapon.WeaponType.WT_SHOOT)
 							{
-								m_weaponController.ShotWeaponUpdate((Vector3)touch.position, false);
+								m_weaponController.ShotWeaponUpdate(touch.position, false);
 							}
 		        		}
 						break;
