@@ -232,18 +232,11 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener
 	//Init weapon
 	public Weapon InitWeapon(Vector3 position, Vector3 direction, Vector3 increaseForce, bool isAddForce = true)
 	{
-		Weapon weapon = null;
-		
-		Weapon tempWeapon = m_currWeaponPrefab.InitWeapon(position, direction, increaseForce, isAddForce);
-		weapon = tempWeapon;
-		
-		return weapon;
+		return m_currWeaponPrefab.InitWeapon(position, direction, increaseForce, isAddForce);
 	}
 	
 	public Weapon InitWeapon(Vector3 position)
 	{
-		Weapon weapon = null;
-		
 		//Target position
 		Vector3 targetPos = Camera.main.ScreenToWorldPoint(new Vector3(position.x, position.y, Camera.main.transform.position.z - targetWeapon.position.z));
 		targetPos.z = targetWeapon.position.z;
@@ -265,16 +258,11 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener
 			}
 		}
 		
-		Weapon tempWeapon = m_currWeaponPrefab.InitWeapon(targetPos, direction, increaseForce, true);
-		weapon = tempWeapon;
-		
-		return weapon;
+		return m_currWeaponPrefab.InitWeapon(targetPos, direction, increaseForce, true);
 	}
 	
 	public Weapon InitWeapon(Vector3 position, Vector3 beginPos)
 	{
-		Weapon weapon = null;
-		
 		//Target position
 		Vector3 targetPos = Camera.main.ScreenToWorldPoint(new Vector3(position.x, position.y, Camera.main.transform.position.z - targetWeapon.position.z));
 		targetPos.z = targetWeapon.position.z;
@@ -284,7 +272,6 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener
 		firstPos.z = targetWeapon.position.z;
 		
 		//Destination
-		Vector3 destPos = targetWeapon.position;
 		Vector3 direction = (targetPos - firstPos).normalized;
 			
 		//Distance
@@ -300,10 +287,7 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener
 			}
 		}
 		
-		Weapon tempWeapon = m_currWeaponPrefab.InitWeapon(firstPos, direction, increaseForce, true);
-		weapon = tempWeapon;
-		
-		return weapon;
+		return m_currWeaponPrefab.InitWeapon(firstPos, direction, increaseForce, true);
 	}
 	
 	public void UpdateWeaponShot(Vector3 screenPosition)
@@ -338,8 +322,8 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener
 		Vector3 targetPos = Camera.main.ScreenToWorldPoint(new Vector3(position.x, position.y, Camera.main.transform.position.z - targetWeapon.position.z));
 		targetPos.z = targetWeapon.position.z;
 		
-		Vector3 targetPosition2 = targetWeapon.position;
-		targetPosition2.y -= 0.2f;
+		Vector3 aimPos = targetWeapon.position;
+		aimPos.y -= 0.2f;
 		
 		if (m_shotWeapon.gameObject.active == false)
 		{
@@ -353,23 +337,23 @@ public class WeaponController : Singleton<WeaponController>, ISlideListener
 		
 		if (Character.Instance.charState == Character.CharState.CS_RAGDOLL_FREE)
 		{
-			float dy1 = targetPos.y - targetWeapon.position.y;
+			float dy = targetPos.y - targetWeapon.position.y;
 			
 			float distY = 1;
 			
-			if (dy1 < distY)
+			if (dy < distY)
 			{
-				float dy2 = Mathf.Abs(targetPos.x - targetWeapon.position.x);
+				float dx = Mathf.Abs(targetPos.x - targetWeapon.position.x);
 				float maxH = 1;
 				
-				if (dy2 < maxH)
+				if (dx < maxH)
 				{
-					targetPos.y += (maxH - dy2) * (distY - dy1) * 1.05f;
+					targetPos.y += (maxH - dx) * (distY - dy) * 1.05f;
 				}
 			}
 		}
 		
-		Vector3 direction = (targetPosition2 - targetPos).normalized;
+		Vector3 direction = (aimPos - targetPos).normalized;
 		
 		if (immediatelySet == true) 
 		{

@@ -110,18 +110,16 @@ public class WeaponExplodeBehavior : WeaponBehavior
 	
 	public override void UpdateForward(Vector3 dir)
 	{
-		Vector3 dirPj = dir;
-		
 		switch (dirType) 
 		{
 		case Weapon.DirType.DT_FORWARD:
-			transform.forward = dirPj;
+			transform.forward = dir;
 			break;
 		case Weapon.DirType.DT_UP:
-			transform.up = dirPj;
+			transform.up = dir;
 			break;
 		case Weapon.DirType.DT_RIGHT:
-			transform.right = dirPj;
+			transform.right = dir;
 			break;
 		default:
 			break;

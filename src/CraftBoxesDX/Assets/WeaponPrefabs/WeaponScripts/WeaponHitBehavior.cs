@@ -68,17 +68,16 @@ public class WeaponHitBehavior : WeaponBehavior
 
     public override void UpdateForward(Vector3 dir)
     {
-        Vector3 v = dir;
         switch (dirType)
         {
             case Weapon.DirType.DT_FORWARD:
-                transform.forward = v;
+                transform.forward = dir;
                 break;
             case Weapon.DirType.DT_UP:
-                transform.up = v;
+                transform.up = dir;
                 break;
             case Weapon.DirType.DT_RIGHT:
-                transform.right = v;
+                transform.right = dir;
                 break;
         }
     }
@@ -115,17 +114,16 @@ public class WeaponHitBehavior : WeaponBehavior
         GameObject obj = (GameObject)GameObject.Instantiate(this.gameObject);
         if (isSetDir)
         {
-            Vector3 v = direction;
             switch (dirType)
             {
                 case Weapon.DirType.DT_FORWARD:
-                    obj.transform.forward = v;
+                    obj.transform.forward = direction;
                     break;
                 case Weapon.DirType.DT_UP:
-                    obj.transform.up = v;
+                    obj.transform.up = direction;
                     break;
                 case Weapon.DirType.DT_RIGHT:
-                    obj.transform.right = v;
+                    obj.transform.right = direction;
                     break;
             }
         }
@@ -149,46 +147,46 @@ public class WeaponHitBehavior : WeaponBehavior
         {
             if (Time.time - m_hitTime > 0.6f)
             {
-                CharacterBone e = collision.collider.GetComponent<CharacterBone>();
-                if (e)
+                CharacterBone charBone = collision.collider.GetComponent<CharacterBone>();
+                if (charBone)
                 {
                     if (collision.impactForceSum.magnitude > 3.5f)
                     {
                         Vector3 camDir = CameraDirection();
                         m_hitTime = Time.time;
-                        e.Damage(damage, collision.contacts[0].point, camDir);
+                        charBone.Damage(damage, collision.contacts[0].point, camDir);
                         m_weapon.EarnMoney();
                         if (isCharToRagdoll)
                         {
-                            if (e.character.charState != Character.CharState.CS_RAGDOLL_FREE)
+                            if (charBone.character.charState != Character.CharState.CS_RAGDOLL_FREE)
                             {
-                                e.character.RagdollFreeEnabled();
-                                Vector3 force = (e.transform.position - transform.position).normalized;
-                                e.rigidbody.AddForce(force * forceHit * UnityEngine.Random.Range(2.5f, 3f));
+                                charBone.character.RagdollFreeEnabled();
+                                Vector3 force = (charBone.transform.position - transform.position).normalized;
+                                charBone.rigidbody.AddForce(force * forceHit * UnityEngine.Random.Range(2.5f, 3f));
                             }
                             else
                             {
-                                Vector3 force = (e.transform.position - transform.position).normalized;
-                                e.rigidbody.AddForce(force * forceHit * UnityEngine.Random.Range(0.4f, 0.7f));
+                                Vector3 force = (charBone.transform.position - transform.position).normalized;
+                                charBone.rigidbody.AddForce(force * forceHit * UnityEngine.Random.Range(0.4f, 0.7f));
                             }
                         }
                         else
                         {
-                            if (e.character.charState == Character.CharState.CS_ANIM)
+                            if (charBone.character.charState == Character.CharState.CS_ANIM)
                             {
-                                float targetPosx = Singleton<WeaponController>.Instance.targetWeapon.transform.transform.position.x;
+                                float targetPosx = Singleton<WeaponController>.Instance.targetWeapon.transform.position.x;
                                 if (transform.position.x > targetPosx)
                                 {
-                                    if (e.character.charAnimStae != Character.CharAnimState.CAS_RIGHT_HIT)
+                                    if (charBone.character.charAnimStae != Character.CharAnimState.CAS_RIGHT_HIT)
                                     {
-                                        e.character.SetAnimState(Character.CharAnimState.CAS_RIGHT_HIT);
+                                        charBone.character.SetAnimState(Character.CharAnimState.CAS_RIGHT_HIT);
                                     }
                                 }
                                 else
                                 {
-                                    if (e.character.charAnimStae != Character.CharAnimState.CAS_LEFT_HIT)
+                                    if (charBone.character.charAnimStae != Character.CharAnimState.CAS_LEFT_HIT)
                                     {
-                                        e.character.SetAnimState(Character.CharAnimState.CAS_LEFT_HIT);
+                                        charBone.character.SetAnimState(Character.CharAnimState.CAS_LEFT_HIT);
                                     }
                                 }
                             }

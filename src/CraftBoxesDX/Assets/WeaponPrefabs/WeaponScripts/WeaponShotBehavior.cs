@@ -51,8 +51,7 @@ public class WeaponShotBehavior : WeaponBehavior
         GameObject obj = (GameObject)GameObject.Instantiate(this.gameObject);
         obj.transform.position = position;
         obj.SetActive(false);
-        Weapon weapon = obj.GetComponent<Weapon>();
-        return weapon;
+        return obj.GetComponent<Weapon>();
     }   
 
     public override void Destroy()
@@ -93,7 +92,7 @@ public class WeaponShotBehavior : WeaponBehavior
                     }
 
                     // 총알 생성 
-                    CreateBullet(hitDir, -1, i < 1 ? true : false);
+                    CreateBullet(hitDir, -1, i < 1);
                 }
 
                 if (bulletTargets.Length > 0)
@@ -121,8 +120,6 @@ public class WeaponShotBehavior : WeaponBehavior
         CreateBullet((transform.forward * -1), 1 % bulletTargets.Length);
         yield return new WaitForSeconds(UnityEngine.Random.Range(0.03f, 0.05f));
         CreateBullet((transform.forward * -1), 3 % bulletTargets.Length);
-        yield break;
-
     }
     // 총알 생성 
     public void CreateBullet(Vector3 bulletDir, int targetCount = -1, bool isParticlePlay = true)

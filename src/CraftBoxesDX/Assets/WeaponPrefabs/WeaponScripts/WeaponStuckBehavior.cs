@@ -80,32 +80,32 @@ public class WeaponStuckBehavior : WeaponBehavior
                 {
                     if (damageHit > 0)
                     {
-                        CharacterBone e = collision.collider.GetComponent<CharacterBone>();
-                        if (e)
+                        CharacterBone charBone = collision.collider.GetComponent<CharacterBone>();
+                        if (charBone)
                         {
                             if (collision.impactForceSum.magnitude > 2.5f)
                             {
-                                if (e.character.charState == Character.CharState.CS_ANIM)
+                                if (charBone.character.charState == Character.CharState.CS_ANIM)
                                 {
-                                    float targetPosx = Singleton<WeaponController>.Instance.targetWeapon.transform.transform.position.x;
+                                    float targetPosx = Singleton<WeaponController>.Instance.targetWeapon.transform.position.x;
                                     if (transform.position.x > targetPosx)
                                     {
-                                        if (e.character.charAnimStae != Character.CharAnimState.CAS_RIGHT_HIT)
+                                        if (charBone.character.charAnimStae != Character.CharAnimState.CAS_RIGHT_HIT)
                                         {
-                                            e.character.SetAnimState(Character.CharAnimState.CAS_RIGHT_HIT);
+                                            charBone.character.SetAnimState(Character.CharAnimState.CAS_RIGHT_HIT);
                                         }
                                     }
                                     else
                                     {
-                                        if (e.character.charAnimStae != Character.CharAnimState.CAS_LEFT_HIT)
+                                        if (charBone.character.charAnimStae != Character.CharAnimState.CAS_LEFT_HIT)
                                         {
-                                            e.character.SetAnimState(Character.CharAnimState.CAS_LEFT_HIT);
+                                            charBone.character.SetAnimState(Character.CharAnimState.CAS_LEFT_HIT);
                                         }
                                     }
                                 }
                             }
 
-                            e.Damage(damageHit);
+                            charBone.Damage(damageHit);
                             m_weapon.EarnMoney(0.5f);
                         }
                     }
@@ -122,7 +122,6 @@ public class WeaponStuckBehavior : WeaponBehavior
     {
         yield return new WaitForSeconds(delay);
         m_destroyer.Destroy();
-        yield break;
     }
 
     public void StartDestroy(float delay)
@@ -142,17 +141,16 @@ public class WeaponStuckBehavior : WeaponBehavior
 
         if (isSetDir == true)
         {
-            Vector3 v = direction;
             switch (dirType)
             {
                 case Weapon.DirType.DT_FORWARD:
-                    obj.transform.forward = v;
+                    obj.transform.forward = direction;
                     break;
                 case Weapon.DirType.DT_UP:
-                    obj.transform.up = v;
+                    obj.transform.up = direction;
                     break;
                 case Weapon.DirType.DT_RIGHT:
-                    obj.transform.right = v;
+                    obj.transform.right = direction;
                     break;
             }
         }
@@ -170,23 +168,21 @@ public class WeaponStuckBehavior : WeaponBehavior
         {
             Singleton<AudioSystem>.Instance.Play(obj.audio, true, false);
         }
-        Weapon w = obj.GetComponent<Weapon>();
-        return w;
+        return obj.GetComponent<Weapon>();
     }
 
     public override void UpdateForward(Vector3 dir)
     {
-        Vector3 v = dir;
         switch (dirType)
         {
             case Weapon.DirType.DT_FORWARD:
-                transform.forward = v;
+                transform.forward = dir;
                 break;
             case Weapon.DirType.DT_UP:
-                transform.up = v;
+                transform.up = dir;
                 break;
             case Weapon.DirType.DT_RIGHT:
-                transform.right = v;
+                transform.right = dir;
                 break;
         }
         if (rotateAngle != Vector3.zero)
@@ -226,15 +222,15 @@ public class WeaponStuckBehavior : WeaponBehavior
             rigidbody.isKinematic = true;
             gameObject.layer = weaponNoCharCollide; // char no collider
 
-            CharacterBone e = collider.GetComponent<CharacterBone>();
+            CharacterBone charBone = collider.GetComponent<CharacterBone>();
             if (m_weapon.stuckTrigger != null)
             {
                 m_weapon.stuckTrigger.collider.enabled = false;
             }
-            if (e.character.stuckWeapons.Count > 9)
+            if (charBone.character.stuckWeapons.Count > 9)
             {
-                var bef = e.character.stuckWeapons[0];
-                e.character.stuckWeapons.RemoveAt(0);
+                var bef = charBone.character.stuckWeapons[0];
+                charBone.character.stuckWeapons.RemoveAt(0);
                 try
                 {
                     bef.StartDestroy(UnityEngine.Random.Range(0.5f, 1f));
@@ -243,30 +239,30 @@ public class WeaponStuckBehavior : WeaponBehavior
                 {
                 }
             }
-            e.character.stuckWeapons.Add(this);
-            Vector3 force = (e.transform.position - transform.position).normalized;
-            e.rigidbody.AddForce(force * 200, ForceMode.Acceleration);
+            charBone.character.stuckWeapons.Add(this);
+            Vector3 force = (charBone.transform.position - transform.position).normalized;
+            charBone.rigidbody.AddForce(force * 200, ForceMode.Acceleration);
 
-            if (e.character.charState == Character.CharState.CS_ANIM)
+            if (charBone.character.charState == Character.CharState.CS_ANIM)
             {
-                float targetPosx = Singleton<WeaponController>.Instance.targetWeapon.transform.transform.position.x;
+                float targetPosx = Singleton<WeaponController>.Instance.targetWeapon.transform.position.x;
                 if (transform.position.x > targetPosx)
                 {
-                    if (e.character.charAnimStae != Character.CharAnimState.CAS_RIGHT_HIT)
+                    if (charBone.character.charAnimStae != Character.CharAnimState.CAS_RIGHT_HIT)
                     {
-                        e.character.SetAnimState(Character.CharAnimState.CAS_RIGHT_HIT);
+                        charBone.character.SetAnimState(Character.CharAnimState.CAS_RIGHT_HIT);
                     }
                 }
                 else
                 {
-                    if (e.character.charAnimStae != Character.CharAnimState.CAS_LEFT_HIT)
+                    if (charBone.character.charAnimStae != Character.CharAnimState.CAS_LEFT_HIT)
                     {
-                        e.character.SetAnimState(Character.CharAnimState.CAS_LEFT_HIT);
+                        charBone.character.SetAnimState(Character.CharAnimState.CAS_LEFT_HIT);
                     }
                 }
             }
             Vector3 camDir = CameraDirection(point);
-            e.Damage(damage, point, camDir);
+            charBone.Damage(damage, point, camDir);
             m_weapon.EarnMoney();
         }
     }
