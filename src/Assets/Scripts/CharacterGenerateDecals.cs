@@ -28,8 +28,6 @@ public class CharacterGenerateDecals : MonoBehaviour
 
 		m_character = GetComponent<Character>();
 
-		Vector3 tempPos = Camera.main.transform.position;
-
 		Vector3 targetPos = m_character.transform.position;
 		targetPos.z += 10;
 		targetPos.y += 0.42f;
@@ -39,10 +37,9 @@ public class CharacterGenerateDecals : MonoBehaviour
 
 		Camera.main.transform.position = targetPos;
 
-		Vector3 tempForward = Camera.main.transform.forward;
 		DecalSystem.SideDecal tempSide = DecalSystem.SideDecal.SD_FRONT;
 
-		CharacterSetYaw(0 + characterYawOffset);
+		CharacterSetYaw(characterYawOffset);
 		
 		foreach (var decalTargetParent in decalTargetParents) 
 		{

@@ -119,7 +119,7 @@ public class GuiPreLoad : MonoBehaviour
 		{
 			if (prefabCoreGui != null)
 			{
-				GameObject guiPrefab = Instantiate(prefabCoreGui) as GameObject;
+				Instantiate(prefabCoreGui);
 			}
 			m_isCoreGUILoaded = true;
 		}

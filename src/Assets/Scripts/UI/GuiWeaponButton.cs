@@ -105,7 +105,6 @@ public class GuiWeaponButton : MonoBehaviour
 					
 					if (sc.x > sc.y)
 					{
-						float deltha = sc.x - sc.y;
 						totalDelthaX += Utils.RelPrecent(sc.y, sc.x);
 					}
 					else if (sc.x < sc.y)

@@ -16,9 +16,7 @@ public class AudioSystem : Singleton<AudioSystem> {
 		
 		set{
 			m_isEnabled = value;
-			float vol = 1f;
 			if (!m_isEnabled){
-				vol = 0f;
 				NGUITools.soundVolume = 0f;
 			}
 			else{

@@ -111,8 +111,7 @@ public class DecalSystem : Singleton<DecalSystem> {
 			
 		  SkinnedMeshRenderer renderer = root.GetComponent<SkinnedMeshRenderer>();
 		  if(renderer != null){
-			 Mesh mesh = null;
-				 mesh = renderer.sharedMesh;
+			 Mesh mesh = renderer.sharedMesh;
 			 if(mesh != null){
 				SkinnedDecalProjector	projector = new SkinnedDecalProjector (position, rot, decalProjectorScale,
 																			   cullingAngle, meshOffset, m_UVRectangleIndex, m_UVRectangleIndex);
