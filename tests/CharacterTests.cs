@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-//J4 to J10: slap, throws, stuck weapons, explosives, shooting, drag, death and revival
+//Slap, throws, stuck weapons, explosives, shooting, drag, death and revival
 public class CharacterTests
 {
 	//a later run with 1000$ and every weapon bought

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-//J11 to J15, J18, J21: hearts, money, store, popup and back key, sound, ads and analytics, helpers
+//Hearts, money, store, popup and back key, sound, ads and analytics, helpers
 public class GuiTests
 {
 	//throws the selected weapon from (150, 300) n times, one each 1.5 s

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-//J16 idle life, J17 decals, J19 shadow, J20 particles, and the rules they rest on
+//Idle life, decals, shadow, particles, and the rules they rest on
 public class LifeTests
 {
 	//steps 0.1 s at a time until show prints the text, at most the seconds given
@@ -153,7 +153,7 @@ public class LifeTests
 	[Fact]
 	public void ShadowFollowsTheBody()
 	{
-		//J19: under the pelvis, as wide as the calves' spread, fainter as the body rises
+		//Shadow: under the pelvis, as wide as the calves' spread, fainter as the body rises
 		Game.Start();
 		Shadow shadow = Game.Find<Shadow>();
 		Transform pelvis = Game.Find<Character>().pelvis;
@@ -174,7 +174,7 @@ public class LifeTests
 	[Fact]
 	public void ExplosionParticleAndSparks()
 	{
-		//J20: the bomb's particle plays and goes when it stops; the thrown body strikes sparks on the ground
+		//Particles: the bomb's particle plays and goes when it stops; the thrown body strikes sparks on the ground
 		Game.Start("WasBriefing=1\nBomb=1");
 		Game.Run("click ShopButton", "wait 0.5", "click ExplodeButton", "click BombButton", "wait 0.3", "tap 800 500", "wait 2.2");
 		Assert.True(Game.Find<Particle>().particleSystem.isPlaying);

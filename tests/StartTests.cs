@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-//J1 to J3: the start, the tutorial of a first run, later runs
+//The start, the tutorial of a first run, later runs
 public class StartTests
 {
 	[Fact]
